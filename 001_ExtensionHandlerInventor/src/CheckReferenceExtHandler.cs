@@ -9,6 +9,9 @@ using PurgeDataHealing.DataModels;
 
 namespace ExtensionHandlerInventor
 {
+    // The program also has a namespace named Apprentice; this picks its class.
+    using Apprentice = PurgeDataHealing.Apprentice;
+
     public class CheckReferenceExtHandler : CheckReferenceExtHandlerBase
     {
         private const string SOURCE = "INVENTOR";

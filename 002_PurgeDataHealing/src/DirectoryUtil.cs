@@ -49,6 +49,14 @@ namespace PurgeDataHealing
                 // considered.
                 return writeAllow && !writeDeny;
             }
+            catch (PlatformNotSupportedException)
+            {
+                // Where the platform has no ACLs, a folder that takes a new file is writable; a
+                // missing folder stays false.
+                string probe = Path.Combine(path, Path.GetRandomFileName());
+                try { File.Create(probe).Close(); File.Delete(probe); return true; }
+                catch (Exception) { return false; }
+            }
             catch (Exception ex)
             {
                 return false;

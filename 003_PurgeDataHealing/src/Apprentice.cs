@@ -155,7 +155,7 @@ namespace PurgeDataHealing
 					}
 				}
 
-				if (apprenticeSubDocuments != null)
+				if (apprenticeSubDocuments != null && Marshal.IsComObject(apprenticeSubDocuments))
 				{
 					Marshal.ReleaseComObject(apprenticeSubDocuments);
 					apprenticeSubDocuments = null;
@@ -620,7 +620,7 @@ namespace PurgeDataHealing
 			// directory as the currently open file.  The apprentice server
 			// seems to have a cache that prevents the open from working.
 			Server.Close();
-			if (m_openDoc != null)
+			if (m_openDoc != null && Marshal.IsComObject(m_openDoc))
 			{
 				System.Runtime.InteropServices.Marshal.ReleaseComObject(m_openDoc);
 			}

@@ -400,7 +400,7 @@ namespace PurgeDataHealing
                 //login
                 Autodesk.Connectivity.WebServicesTools.WebServiceManager mgr;
                 LoginManager.LoginResult res = m_loginManager.Login(m_server, m_vault, m_user, m_password, out mgr);
-                if (res != LoginManager.LoginResult.Valid)
+                if (res != LoginManager.LoginResult.Success)
                 {
                     PurgeException pe;
                     switch (res)
