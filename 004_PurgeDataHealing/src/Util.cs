@@ -9,8 +9,15 @@ namespace PurgeDataHealing
         /// </summary>
         public static void ShowHelp(string topicId)
         {
-            string text = topicId == "ID_PURGEUTILITY_SETTINGS" ? AppResources.ID_PURGEUTILITY_SETTINGS : AppResources.ID_PURGEUTILITY_MAIN;
-            MessageBox.Show(text, AppResources.UtilName, MessageBoxButtons.OK, MessageBoxIcon.Information);
+            MessageBox.Show(HelpText(topicId), AppResources.UtilName, MessageBoxButtons.OK, MessageBoxIcon.Information);
+        }
+
+        /// <summary>
+        /// The settings window has its own topic; every other topic id shows the main window's help.
+        /// </summary>
+        public static string HelpText(string topicId)
+        {
+            return topicId == "ID_PURGEUTILITY_SETTINGS" ? AppResources.ID_PURGEUTILITY_SETTINGS : AppResources.ID_PURGEUTILITY_MAIN;
         }
     }
 }

@@ -30,7 +30,9 @@ namespace Autodesk.Connectivity.WebServices
         public readonly List<string[]> Users = new List<string[]>();
         public readonly List<Product> Products = new List<Product>();
         public readonly List<Folder> Folders = new List<Folder>();
+        public readonly Dictionary<long, Folder> FoldersById = new Dictionary<long, Folder>();
         public readonly List<File> Files = new List<File>();
+        public readonly Dictionary<long, File> FilesById = new Dictionary<long, File>();
         public readonly Dictionary<long, byte[]> Contents = new Dictionary<long, byte[]>();
         public readonly Dictionary<long, long> FileFolderIds = new Dictionary<long, long>();
         public readonly List<FileAssoc> Assocs = new List<FileAssoc>();
@@ -48,7 +50,7 @@ namespace Autodesk.Connectivity.WebServices
         public static VaultStore Load(string vaultFile)
         {
             VaultStore store = new VaultStore();
-            store.Folders.Add(new Folder { Id = 1, FullName = "$", ParId = -1 });
+            store.AddFolder(new Folder { Id = 1, FullName = "$", ParId = -1 });
             File current = null;
             List<string> content = null;
             foreach (string raw in System.IO.File.ReadAllLines(vaultFile))
@@ -74,7 +76,7 @@ namespace Autodesk.Connectivity.WebServices
                         break;
                     case "folder":
                         string parent = f[1].Substring(0, f[1].LastIndexOf('/'));
-                        store.Folders.Add(new Folder { Id = store.Folders.Count + 1, FullName = f[1], ParId = store.FolderByPath(parent).Id });
+                        store.AddFolder(new Folder { Id = store.Folders.Count + 1, FullName = f[1], ParId = store.FolderByPath(parent).Id });
                         break;
                     case "file":
                         current = new File
@@ -84,6 +86,7 @@ namespace Autodesk.Connectivity.WebServices
                             MaxCkInVerNum = int.Parse(f[9]), FileLfCyc = new FileLfCyc { Consume = bool.Parse(f[10]) },
                         };
                         store.Files.Add(current);
+                        store.FilesById[current.Id] = current;
                         store.FileFolderIds[current.Id] = store.FolderByPath(f[3]).Id;
                         content = new List<string>();
                         break;
@@ -105,6 +108,12 @@ namespace Autodesk.Connectivity.WebServices
             }
             store.EndContent(current, content);
             return store;
+        }
+
+        private void AddFolder(Folder folder)
+        {
+            Folders.Add(folder);
+            FoldersById[folder.Id] = folder;
         }
 
         private void EndContent(File file, List<string> lines)
@@ -132,13 +141,13 @@ namespace Autodesk.Connectivity.WebServices
 
         public Folder FolderOf(File file)
         {
-            return Folders.First(x => x.Id == FileFolderIds[file.Id]);
+            return FoldersById[FileFolderIds[file.Id]];
         }
 
         public File FileById(long id)
         {
-            File file = Files.FirstOrDefault(x => x.Id == id);
-            if (file == null)
+            File file;
+            if (!FilesById.TryGetValue(id, out file))
                 throw Fault("1013", "The file version " + id + " does not exist.");
             return file;
         }
@@ -153,7 +162,7 @@ namespace Autodesk.Connectivity.WebServices
 
         public bool IsUnder(long folderId, long ancestorId)
         {
-            for (long id = folderId; id > 0; id = Folders.First(x => x.Id == id).ParId)
+            for (long id = folderId; id > 0; id = FoldersById[id].ParId)
             {
                 if (id == ancestorId)
                     return true;

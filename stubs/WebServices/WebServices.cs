@@ -166,9 +166,9 @@ namespace Autodesk.Connectivity.WebServices
             ref string bookmark, out SrchStatus searchstatus)
         {
             IEnumerable<File> files = latestOnly ? Store.LatestFiles() : Store.Files;
-            List<File> hits = files.Where(x => folderIds == null || folderIds.Any(id => recurseFolders
-                    ? Store.IsUnder(Store.FileFolderIds[x.Id], id) : Store.FileFolderIds[x.Id] == id))
-                .Where(x => conditions.All(c => Matches(x, c))).ToList();
+            List<File> hits = files.Where(x => conditions.All(c => Matches(x, c)))
+                .Where(x => folderIds == null || folderIds.Any(id => recurseFolders
+                    ? Store.IsUnder(Store.FileFolderIds[x.Id], id) : Store.FileFolderIds[x.Id] == id)).ToList();
             int skip = string.IsNullOrEmpty(bookmark) ? 0 : int.Parse(bookmark);
             List<File> page = hits.Skip(skip).Take(PageSize).ToList();
             bookmark = (skip + page.Count).ToString();
