@@ -86,7 +86,8 @@ namespace PurgeDataHealing
                 MinimumSize = m_minimumExpandedSize;
                 // Size.Empty removes the height cap, so the expanded form can be resized freely.
                 MaximumSize = Size.Empty;
-                Height = m_lastExpandedSize.Height;
+                // Mono does not raise the height to the new minimum by itself.
+                Height = Math.Max(m_lastExpandedSize.Height, m_minimumExpandedSize.Height);
 			}
 			else
 			{
