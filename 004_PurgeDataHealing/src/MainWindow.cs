@@ -79,6 +79,9 @@ namespace PurgeDataHealing
         public MainWindow()
         {
             InitializeComponent();
+            // Mono raises no HelpRequested for F1, so the key itself asks for the help.
+            this.KeyPreview = true;
+            this.KeyDown += (sender, e) => { if (e.KeyCode == Keys.F1) { e.Handled = true; MainWindow_HelpRequested(this, null); } };
             
             // Setting Text raises the TextChanged handlers, which write the same values back and
             // update the Start button.

@@ -31,6 +31,9 @@ namespace PurgeDataHealing
         public SettingsWindow()
         {
             InitializeComponent();
+            // Mono raises no HelpRequested for F1, so the key itself asks for the help.
+            this.KeyPreview = true;
+            this.KeyDown += (sender, e) => { if (e.KeyCode == Keys.F1) { e.Handled = true; SettingsWindow_HelpRequested(this, null); } };
         }
 
         #region Methods
