@@ -80,12 +80,10 @@ namespace PurgeDataHealing
 
 
                 long offset = 0;
-                // OpenWrite does not truncate, so an older, longer local file keeps its trailing
-                // bytes after a shorter download.
-                filStrm = System.IO.File.OpenWrite(Path.Combine(localDir, file.Name));
+                filStrm = System.IO.File.Create(Path.Combine(localDir, file.Name));
 
 
-                // Zero-byte files skip the loop and leave only the opened or existing file.
+                // Zero-byte files skip the loop and leave an empty file.
                 while (offset < file.FileSize)
                 {
                     long nextOffset = offset + partSize;

@@ -842,8 +842,6 @@ namespace PurgeDataHealing
                                     }
 
                                     fileExt.Postprocess();
-                                    //this version went through, so the failures before it are no longer in a row.
-                                    m_consecutiveErrors = 0;
                                 }
                                 catch (Exception ex)
                                 {
@@ -913,6 +911,8 @@ namespace PurgeDataHealing
                             }
                             //clean up the downloaded version after use
                             FileUtil.CleanFileVersion(latestFile, docService, vaultDir);
+                            //reset the count of consecutive errors.
+                            m_consecutiveErrors = 0;
                         }
                         else
                         {

@@ -87,21 +87,33 @@ namespace PurgeDataHealing.Tests
         }
 
         [Fact]
-        public void TwentyFiveFailuresInARowStopTheScan()
+        public void TwentyFiveFailedVersionsOfAFileStopTheScanButARetryGoesThroughEveryVersion()
         {
-            // 10 unreadable parts, a good one, then 30 unreadable ones: the good part starts the
-            // count again, and the 25th failure after it ends the scan.
             string vault = TestData.Header + "folder|$/Designs/A\n";
-            for (int i = 0; i < 41; i++)
-                vault += TestData.File(100 + i, "$/Designs/A", "P" + i + ".ipt") + (i == 10 ? "> CADDOC\n" : "> garbage\n");
+            for (int v = 1; v <= 30; v++)
+                vault += string.Format("file|{0}|100|$/Designs/A|Broken.ipt|{1}|Broken.ipt|2024-01-{1:00} 10:00:00|{0}|30|false\n> garbage\n", 100 + v, v);
             vault += TestData.File(200, "$/Designs", "Later.ipt") + "> CADDOC\n";
             using (Driver d = new Driver(vault))
             {
                 d.Start();
                 d.Work(true);
-                Assert.Equal(35, d.Get<List<FileVersionError>>("m_FileVersionErrors").Count);
+                Assert.Equal(25, d.Get<List<FileVersionError>>("m_FileVersionErrors").Count);
                 Assert.Equal(25, d.Get<int>("m_consecutiveErrors"));
-                Assert.DoesNotContain(d.Get<List<File>>("m_ProcessedFiles"), f => f.Name == "P36.ipt" || f.Name == "Later.ipt");
+                Assert.Empty(d.Get<List<File>>("m_ProcessedFiles"));
+            }
+
+            // 30 unreadable files: each retried version counts on its own, so all fail again.
+            vault = TestData.Header;
+            for (int i = 0; i < 30; i++)
+                vault += TestData.File(100 + i, "$/Designs", "P" + i + ".ipt") + "> garbage\n";
+            using (Driver d = new Driver(vault))
+            {
+                d.Start();
+                d.Work(true);
+                Assert.Equal(30, d.Get<List<FileVersionError>>("m_FileVersionErrors").Count);
+                d.Work(false);
+                Assert.Equal(Enumerable.Range(0, 30).Select(i => "P" + i + ".ipt"),
+                    d.Get<List<FileVersionError>>("m_FileVersionErrors").Select(f => f.FileName));
             }
         }
 

@@ -49,6 +49,20 @@ namespace PurgeDataHealing.Tests
             }
         }
 
+        [Fact]
+        public void EachVersionIsReadWithoutTheTailOfALongerVersionBeforeIt()
+        {
+            string vault = TestData.Header +
+                "file|10|10|$/Designs|A.iam|1|A.iam|2024-01-10 10:00:00|10|2|false\n> CADDOC\n> ref|/W/Gone.ipt|1|||native\n" +
+                "file|11|10|$/Designs|A.iam|2|A.iam|2024-02-01 10:00:00|11|2|false\n> CADDOC\n";
+            using (Driver d = new Driver(vault))
+            {
+                d.Start();
+                d.Work(true);
+                Assert.Equal(1, Assert.Single(d.Get<List<ReferenceRecord>>("m_ReferenceRecords")).ParentFileVersion.VerNum);
+            }
+        }
+
         private static CheckReferenceExtHandler OpenHandler(string root, string document)
         {
             CheckReferenceExtHandler handler = new CheckReferenceExtHandler();
