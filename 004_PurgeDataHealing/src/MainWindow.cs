@@ -366,7 +366,10 @@ namespace PurgeDataHealing
                 m_outputDirectory = m_settingsWnd.OutputDirectory;
                 m_InventorProjectFile = m_settingsWnd.InventorProjectFile;
                 m_ProcessAllVersions = m_settingsWnd.ProcessAllVersions;
+                PersistSettings();
             }
+            else
+                Settings.Default.ProcessAllVersions = m_ProcessAllVersions;
         }
 
         private void btnStop_Click(object sender, EventArgs e)
@@ -1151,6 +1154,7 @@ namespace PurgeDataHealing
             else if (e.Result is PurgeException)
             {
                 // the scan could not be started.
+                m_bScanFinished = false;
                 this.txtUser.ReadOnly = this.txtPassword.ReadOnly = this.txtServer.ReadOnly =
                     this.txtVault.ReadOnly = this.txtPath.ReadOnly = false;
                 this.m_settingsWnd.SetOkBtnState(true);
@@ -1268,11 +1272,6 @@ namespace PurgeDataHealing
 
         private void ScanStarted()
         {
-            // The fields are locked before the checks. The permission and configuration failure
-            // paths return without unlocking them.
-            this.txtUser.ReadOnly = this.txtPassword.ReadOnly = this.txtServer.ReadOnly =
-                this.txtVault.ReadOnly = this.txtPath.ReadOnly = true;
-
             PersistSettings();
 
             // The non-short-circuit & evaluates all three permission checks, even when an earlier
@@ -1337,6 +1336,8 @@ namespace PurgeDataHealing
                     return;
                 }
 
+                this.txtUser.ReadOnly = this.txtPassword.ReadOnly = this.txtServer.ReadOnly =
+                    this.txtVault.ReadOnly = this.txtPath.ReadOnly = true;
                 btnStart.Text = AppResources.ButtonResumeText;
                 btnStart.Enabled = false;
                 btnSetting.Enabled = false;

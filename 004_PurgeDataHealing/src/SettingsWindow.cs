@@ -145,6 +145,7 @@ namespace PurgeDataHealing
         private void SettingsWindow_Load(object sender, EventArgs e)
         {
             txtProject.Text = InventorProjectFile;
+            chkProcessAllVersions.Checked = Settings.Default.ProcessAllVersions;
             if (string.IsNullOrEmpty(ConfigurationFileDirectory))
             {
                 txtConfigurationFileDirectory.Text = Environment.

@@ -77,6 +77,28 @@ namespace PurgeDataHealing.Tests
             }
         }
 
+        /// <summary>
+        /// Runs action and closes each box it shows as soon as the box waits for an answer, as the
+        /// user's Cancel (or OK where it is the only button).
+        /// </summary>
+        public static void AnswerBoxes(Action action)
+        {
+            EventHandler answer = (s, e) =>
+            {
+                foreach (Form form in Application.OpenForms.Cast<Form>().Where(f => f.Modal).ToArray())
+                    form.Close();
+            };
+            Application.Idle += answer;
+            try
+            {
+                action();
+            }
+            finally
+            {
+                Application.Idle -= answer;
+            }
+        }
+
         public T Get<T>(string field) { return Field<T>(Window, field); }
 
         public object Call(string method, params object[] args) { return Invoke(Window, method, args); }

@@ -1,5 +1,7 @@
 using System;
+using System.ComponentModel;
 using System.IO;
+using System.Linq;
 using System.Windows.Forms;
 using Autodesk.Connectivity.WebServicesTools;
 using Xunit;
@@ -61,6 +63,34 @@ namespace PurgeDataHealing.Tests
                 Assert.Equal(folder, settings.OutputDirectory);
             }
             Assert.Equal(folder, Settings.Default.OutputDirectory);
+        }
+
+        [Fact]
+        public void ARefusedStartOrAFailedSignInLeavesTheFieldsToBeChangedAndStartedAgain()
+        {
+            using (Driver d = new Driver(TestData.Header))
+            {
+                TextBox[] fields = new[] { "txtUser", "txtPassword", "txtServer", "txtVault", "txtPath" }.Select(d.Get<TextBox>).ToArray();
+                TextBox server = d.Get<TextBox>("txtServer");
+                Button start = d.Get<Button>("btnStart");
+
+                // The configuration file cannot be read: the start is refused.
+                File.Move(d.ConfigFile, d.ConfigFile + ".old");
+                Driver.AnswerBoxes(d.Start);
+                Assert.All(fields, f => Assert.False(f.ReadOnly));
+                File.Move(d.ConfigFile + ".old", d.ConfigFile);
+
+                server.Text = "nohost.invalid";
+                d.Start();
+                Assert.All(fields, f => Assert.True(f.ReadOnly));
+                DoWorkEventArgs work = d.Work(true);
+                Driver.AnswerBoxes(() => d.Call("backgroundWorker1_RunWorkerCompleted", d.Worker, new RunWorkerCompletedEventArgs(work.Result, null, false)));
+                Assert.All(fields, f => Assert.False(f.ReadOnly));
+                server.Text = string.Empty;
+                Assert.False(start.Enabled);
+                server.Text = "localhost";
+                Assert.True(start.Enabled);
+            }
         }
 
         [Fact]
