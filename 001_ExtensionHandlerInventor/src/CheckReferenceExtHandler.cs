@@ -39,7 +39,7 @@ namespace ExtensionHandlerInventor
                 return false;
             }
             string extension = Path.GetExtension(m_fileName);
-            if (extension == ".ipj")
+            if (String.Compare(extension, ".ipj", true) == 0)
             {
                 // the file is ipj file, we do not resolve it
                 downloadFolder = null;
@@ -164,7 +164,7 @@ namespace ExtensionHandlerInventor
 
                 if (dependencyArray.FileAssocs != null)
                 {
-                    HashSet<String> unmatchedFileNames = new HashSet<String>();
+                    HashSet<String> unmatchedFileNames = new HashSet<String>(StringComparer.OrdinalIgnoreCase);
                     foreach (FileAssoc fileAssoc in dependencyArray.FileAssocs)
                     {
                         Autodesk.Connectivity.WebServices.File cldFile = fileAssoc.CldFile;
@@ -305,17 +305,16 @@ namespace ExtensionHandlerInventor
                         List<Autodesk.Connectivity.WebServices.File> filesList = masterIdFileDictionary[fileMasterId];
                         filesList.Add(filePaths[j].File);
 
-                        // A master id goes only into the list of the first missing reference whose
-                        // history returned it. Later references that share that id still add its
-                        // versions to masterIdFileDictionary, but the id is not added to their own
-                        // list.
+                        // A master id goes once into the list of each missing reference whose
+                        // history returned it, so references with the same name share it.
                         if (!masterIdToFolderPathDictionary.ContainsKey(fileMasterId))
                         {
                             fileMasterIdList.Add(fileMasterId);
 
                             masterIdToFolderPathDictionary[fileMasterId] = filePaths[j].Path;
-                            missingRefIdArray[i].Add(fileMasterId);
                         }
+                        if (!missingRefIdArray[i].Contains(fileMasterId))
+                            missingRefIdArray[i].Add(fileMasterId);
                     }
                 }
             }
@@ -369,7 +368,7 @@ namespace ExtensionHandlerInventor
                         {
                             Autodesk.Connectivity.WebServices.File cadidateVersion = cadidateVersions[i];
                             // some inventor files can refer LocalLib files that has share part flag. We don't care.
-                            if (cadidateVersion.VerName != missingFileNames[index])
+                            if (String.Compare(cadidateVersion.VerName, missingFileNames[index], true) != 0)
                             {
                                 continue;
                             }

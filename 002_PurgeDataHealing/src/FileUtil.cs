@@ -40,10 +40,9 @@ namespace PurgeDataHealing
             physicalVaultRoot = physicalVaultRoot.TrimEnd(new char[] { '\\' });
             // Matching is case-insensitive; any path not starting with the root yields null.
             int idx = physicalVaultPath.IndexOf(physicalVaultRoot, StringComparison.CurrentCultureIgnoreCase);
-            if (idx == 0)
+            // The root must end at a separator, so "C:\V\Sample2\x" is not under "C:\V\Sample".
+            if (idx == 0 && (physicalVaultPath.Length == physicalVaultRoot.Length || physicalVaultPath[physicalVaultRoot.Length] == '\\'))
             {
-                // The root is a plain string prefix, so "C:\V\Sample2\x" also matches a root of
-                // "C:\V\Sample" and gives "$2/x".
                 string serverPath = physicalVaultPath.Substring(physicalVaultRoot.Length);
                 serverPath = "$" + serverPath;
                 return serverPath.Replace('\\', '/');
@@ -121,7 +120,7 @@ namespace PurgeDataHealing
             try
             {
                 long offset = 0;
-                filStrm = System.IO.File.OpenWrite(localFilePath);
+                filStrm = System.IO.File.Create(localFilePath);
                 while (offset < file.FileSize)
                 {
                     long nextOffset = offset + partSize;
@@ -153,12 +152,13 @@ namespace PurgeDataHealing
         /// </summary>
         public static void DownloadAndFixupInventorProjectFile(DocumentService docService, string physicalVaultRoot, string projectFile, out string oldProjectFile)
         {
+            Apprentice appTemp = null;
             try
             {
                 // Assigned first so the out parameter is set even if a later step throws.
                 oldProjectFile = null;
                 //Download the project file
-                Apprentice appTemp = new Apprentice();
+                appTemp = new Apprentice();
 
                 string physicalProjectFile = GetPhysicalPath(physicalVaultRoot, projectFile);
                 string projectDirPath = Path.GetDirectoryName(physicalProjectFile);
@@ -216,14 +216,17 @@ namespace PurgeDataHealing
                         }
                     }
                 }
-                // Skipped when an exception is thrown, since it is not in a finally block.
-                appTemp.Dispose();
             }
             catch (Exception ex)
             {
                 // All failures, including a missing project file, surface under this one message
                 // with the cause inside.
                 throw new Exception("Inventor project file download failed!", ex);
+            }
+            finally
+            {
+                if (appTemp != null)
+                    appTemp.Dispose();
             }
         }
 
@@ -515,14 +518,14 @@ namespace PurgeDataHealing
                         false,
                         ref bookmark,
                         out status);
-                    // Errors are swallowed below, so a failure returns the files gathered so far,
-                    // possibly none.
                     filesWithPropertyValue.AddRange(files);
                 }
             }
             catch (Exception ex)
             {
-
+                // A failed page is rethrown rather than returning the files gathered so far as if
+                // they were all.
+                throw;
             }
 
             return filesWithPropertyValue;

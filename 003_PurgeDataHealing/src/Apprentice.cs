@@ -1016,9 +1016,9 @@ namespace PurgeDataHealing
 			{
 				return false;
 			}
-			// A prefix test, so "$/Lib2" also counts as under "$/Lib". An empty path never
-			// matches.
-			if (virtualFolderPathToCheck.StartsWith(virtualParentPathToCheckAgainst, StringComparison.InvariantCultureIgnoreCase))
+			// A prefix test up to a '/', so "$/Lib2" is not under "$/Lib", and an empty parent
+			// path (a library with no vault folder) holds nothing. An empty path never matches.
+			if (virtualFolderPathToCheck.StartsWith(virtualParentPathToCheckAgainst.TrimEnd('/') + "/", StringComparison.InvariantCultureIgnoreCase))
 			{
 				return true;
 			}
@@ -1171,7 +1171,8 @@ namespace PurgeDataHealing
 			string libraryPath;
 			string lastLocation;
 
-			foreach (object refAssemObj in Doc.File.ReferencedFileDescriptors)
+			// Version 10 and earlier read the descriptors from the document, as GetReferencedFileCount does.
+			foreach (object refAssemObj in InventorVersion > 10 ? (IEnumerable)Doc.File.ReferencedFileDescriptors : Doc.ReferencedFileDescriptors)
 			{
 				resolvedFileName = null;
 				libraryName = null;

@@ -226,6 +226,8 @@ namespace PurgeDataHealing
             }
             catch (Exception)
             {
+                // No anonymous session could be opened, so the server was not checked.
+                return ServerAvalibility.NotAvailable;
             }
 
             return ServerAvalibility.Available;
@@ -243,38 +245,38 @@ namespace PurgeDataHealing
             // Lowercased first, so the scheme test is case-insensitive; only the host part is kept
             // afterwards.
             string lowServerName = inServerName.ToLower();
-            const string kHttp = "http://";
-            const string kHttps = "https://";
-            if (!lowServerName.StartsWith(kHttp) && !lowServerName.StartsWith(kHttps))
+            try
             {
-                // Example: "server:8080" splits into two parts and yields host "server". The text
-                // after the colon must parse as an int, or Convert.ToInt32 throws. Any other part
-                // count, such as a bare "server", is passed whole as the host.
-                string[] split = lowServerName.Split(':');             
-                
-                // we are missing the protocol so we will add it.
-                if (split.Length == 2)
+                const string kHttp = "http://";
+                const string kHttps = "https://";
+                if (!lowServerName.StartsWith(kHttp) && !lowServerName.StartsWith(kHttps))
                 {
-                    // in this case, the prefix generates something like "http://server:port", and then we
-                    // break out and just use the server name and skip the rest of the URL:
-                    lowServerName = new UriBuilder(kHttp,
-                        split[0],
-                        Convert.ToInt32(split[1])).Host;
+                    // Example: "server:8080" splits into two parts and yields host "server". A port that
+                    // is not a number, like a malformed URL, throws, and the name counts as no server.
+                    // Any other part count, such as a bare "server", is passed whole as the host.
+                    string[] split = lowServerName.Split(':');             
+                
+                    // we are missing the protocol so we will add it.
+                    if (split.Length == 2)
+                    {
+                        // in this case, the prefix generates something like "http://server:port", and then we
+                        // break out and just use the server name and skip the rest of the URL:
+                        lowServerName = new UriBuilder(kHttp,
+                            split[0],
+                            Convert.ToInt32(split[1])).Host;
+                    }
+                    else
+                    {
+                        lowServerName = new UriBuilder(kHttp, lowServerName).Host;
+                    }
                 }
                 else
                 {
-                    lowServerName = new UriBuilder(kHttp, lowServerName).Host;
+                    // else just get the server name:
+                    Uri serverUri = new Uri(lowServerName);
+                    lowServerName = serverUri.Host;
                 }
-            }
-            else
-            {
-                // else just get the server name:
-                Uri serverUri = new Uri(lowServerName);
-                lowServerName = serverUri.Host;
-            }
 
-            try
-            {
                 // First, try to see if it's a fully qualified DNS name, DNS alias or NetBIOS name:
                 System.Net.Dns.GetHostEntry(lowServerName);  // this will throw if it can't resolve server.
                 // Any successful name resolution counts as existing; no port or service is
@@ -285,12 +287,12 @@ namespace PurgeDataHealing
             {
                 // now try the case where we have an IP address, but it's not resolvable right away:
                 IPAddress ipAddr;
-                // An IP literal that DNS cannot resolve still counts, but only when it is a
-                // loopback address. Every other failure leaves the result false.
+                // An IP literal that DNS cannot resolve still counts. Every other failure leaves
+                // the result false.
                 if (ex.SocketErrorCode == SocketError.HostNotFound &&
                     IPAddress.TryParse(lowServerName, out ipAddr))
                 {
-                    foundServer = IPAddress.IsLoopback(ipAddr);
+                    foundServer = true;
                 }
             }
             catch

@@ -247,11 +247,12 @@ namespace PurgeDataHealing
             try
             {
                 XmlSerializer ser = new XmlSerializer(typeof(UserConfiguration));
-                XmlReader reader = XmlReader.Create(fullFileName);
-
-                UserConfiguration userConfig = (UserConfiguration)ser.Deserialize(reader);
-                reader.Close();
-                return userConfig;
+                using (XmlReader reader = XmlReader.Create(fullFileName))
+                {
+                    UserConfiguration userConfig = (UserConfiguration)ser.Deserialize(reader);
+                    reader.Close();
+                    return userConfig;
+                }
             }
             catch (Exception ex)
             {
@@ -266,12 +267,13 @@ namespace PurgeDataHealing
                 XmlSerializer ser = new XmlSerializer(typeof(UserConfiguration));
                 XmlWriterSettings setting = new XmlWriterSettings();
                 setting.Indent = true;
-                XmlWriter writer = XmlWriter.Create(fullFileName, setting);
-
-                // This writes the whole configuration, including the ScannedFolders entries added
-                // during traversal.
-                ser.Serialize(writer, m_UserConfiguration);
-                writer.Close();
+                using (XmlWriter writer = XmlWriter.Create(fullFileName, setting))
+                {
+                    // This writes the whole configuration, including the ScannedFolders entries
+                    // added during traversal.
+                    ser.Serialize(writer, m_UserConfiguration);
+                    writer.Close();
+                }
             }
             catch (Exception ex)
             {
@@ -610,16 +612,21 @@ namespace PurgeDataHealing
                     {
                         FileVersionError fve = m_FileVersionErrors[0];
                         if (backgroundWorker1.CancellationPending)
-                            return;
+                        {
+                            e.Cancel = true;
+                            break;
+                        }
                         string strMessage;
                         m_logWriter.Log(string.Format(AppResources.ProcessingXofY,fve.ParentFolder.FullName,fve.FileVersion.Name));
                         pus = ProcessOneFile(fve.FileVersion, fve.ParentFolder, m_serviceManager.DocumentService, tempReferencesList, temp);
 
                         // The limit of 25 must match the checks in TraverseFilesInFolder and
-                        // RunWorkerCompleted. Returning here leaves the current entry at the head
-                        // of m_FileVersionErrors and drops tempReferencesList.
+                        // RunWorkerCompleted. The entry that just failed again is in temp already.
                         if (m_consecutiveErrors >= 25)
-                            return;
+                        {
+                            m_FileVersionErrors.RemoveAt(0);
+                            break;
+                        }
 
                         backgroundWorker1.ReportProgress(++nProcessed, pus);
 
@@ -628,16 +635,16 @@ namespace PurgeDataHealing
                         else
                             strMessage = string.Format(AppResources.NoNeedToProcess, fve.ParentFolder.FullName + "/" + fve.FileVersion.Name);
 
-                        // The head entry is removed only after it has been processed. A cancel or
-                        // the error limit therefore leaves it, and everything after it, in the
-                        // list.
+                        // The head entry is removed only after it has been processed. A cancel
+                        // leaves it, and everything after it, in the list.
                         m_FileVersionErrors.RemoveAt(0);
                         m_logWriter.Log(strMessage);
                     }
 
-                    // Versions that failed again during this pass were collected in temp and
-                    // become the new error list, so the retry can be offered repeatedly until the
-                    // list is empty.
+                    // Versions that failed again during this pass were collected in temp and,
+                    // ahead of any not retried after a stop, become the new error list, so the
+                    // retry can be offered repeatedly until the list is empty.
+                    temp.AddRange(m_FileVersionErrors);
                     m_FileVersionErrors = temp;
 
                     //move the error handled records over the new ReferenceRecord list
@@ -905,9 +912,9 @@ namespace PurgeDataHealing
                                     foreach (Autodesk.Connectivity.WebServices.File fl in arrTooking)
                                     {
                                         // m_ProcessedFiles prevents processing an assembly already
-                                        // handled in this scan. Files are added to it only outside
-                                        // error-retry mode.
-                                        if (!m_ProcessedFiles.Contains(fl))//only process the files that haven't been already.
+                                        // handled in this scan, found by its master id. Files are
+                                        // added to it only outside error-retry mode.
+                                        if (!m_ProcessedFiles.Any(p => p.MasterId == fl.MasterId))//only process the files that haven't been already.
                                             ProcessOneFile(fl, parentFolder, docService, referenceListForFolder, fileVersionErrors);
                                     }
                                 }
@@ -955,6 +962,12 @@ namespace PurgeDataHealing
                         fve.Version = arrVersions[i].VerNum;
                         m_FileVersionErrors.Add(fve);
                     }
+                }
+                else
+                {
+                    //In the retry pass the file is the one version that failed: keep it for another retry.
+                    fileVersionErrors.Add(new FileVersionError { FilePath = parentFolder.FullName, FileName = file.Name,
+                        ParentFolder = parentFolder, FileVersion = file, Version = file.VerNum });
                 }
             }
             return pus;
@@ -1151,7 +1164,7 @@ namespace PurgeDataHealing
                 // the user canceled the scan.
                 ScanStopped();
             }
-            else if (e.Result is PurgeException)
+            else if (e.Error == null && e.Result is PurgeException)
             {
                 // the scan could not be started.
                 m_bScanFinished = false;
@@ -1163,7 +1176,7 @@ namespace PurgeDataHealing
                 this.m_logWriter.Log(pe.Message);
                 ScanCompleted();
             }
-            else if (e.Result is Exception)
+            else if (e.Error == null && e.Result is Exception)
             {
                 // There was an unexpected error in processing the scan.
                 string info = AppResources.Error + e.Result.ToString();

@@ -295,7 +295,8 @@ namespace PurgeDataHealing
                         }
 
                         // Character replacement runs after the suffix, in the order of
-                        // ILLEGAL_XML_CHARS. Example: "Size <mm>" becomes "Size_ltmmgt".
+                        // ILLEGAL_XML_CHARS. Example: "Size <mm>" becomes "Size_ltmmgt". Any other
+                        // character that a name cannot hold is then encoded, "(" as "_x0028_".
                         if (p.Val != null)
                         {
                             foreach (char c in ILLEGAL_XML_CHARS)
@@ -327,7 +328,7 @@ namespace PurgeDataHealing
                                 }
                             }
 
-                            writer.WriteElementString(xmlTag, p.Val.ToString());
+                            writer.WriteElementString(XmlConvert.EncodeLocalName(xmlTag), p.Val.ToString());
                         }
                     }
                 }
@@ -391,7 +392,7 @@ namespace PurgeDataHealing
                                         break;
                                 }
                             }
-                            writer.WriteElementString(xmlTag, String.Empty);
+                            writer.WriteElementString(XmlConvert.EncodeLocalName(xmlTag), String.Empty);
                         }
                     }
                 }

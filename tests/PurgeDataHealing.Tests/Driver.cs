@@ -103,6 +103,11 @@ namespace PurgeDataHealing.Tests
 
         public object Call(string method, params object[] args) { return Invoke(Window, method, args); }
 
+        public void Set(string field, object value)
+        {
+            typeof(MainWindow).GetField(field, BindingFlags.NonPublic | BindingFlags.Instance).SetValue(Window, value);
+        }
+
         public BackgroundWorker Worker { get { return Get<BackgroundWorker>("backgroundWorker1"); } }
 
         /// <summary>

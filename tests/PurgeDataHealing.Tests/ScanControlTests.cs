@@ -4,6 +4,7 @@ using System.ComponentModel;
 using System.IO;
 using System.Linq;
 using System.Windows.Forms;
+using Autodesk.Connectivity.WebServicesTools;
 using PurgeDataHealing.DataModels;
 using Xunit;
 using File = Autodesk.Connectivity.WebServices.File;
@@ -83,6 +84,15 @@ namespace PurgeDataHealing.Tests
                 d.Work(false);
                 Assert.Equal("Broken.iam", Assert.Single(d.Get<List<FileVersionError>>("m_FileVersionErrors")).FileName);
                 Assert.Equal(new[] { "/W/Missing.ipt", "/W/Missing.ipt" }, Missing(d));
+
+                // The vault no longer answers: the version stays listed for another retry.
+                d.Set("m_serviceManager", new WebServiceManager(new AnonymousCredentials("localhost")));
+                d.Work(false);
+                Assert.Equal("Broken.iam", Assert.Single(d.Get<List<FileVersionError>>("m_FileVersionErrors")).FileName);
+
+                // A stop, as closing asks for, ends the retry as stopped with the version listed.
+                Assert.True(d.Work(false, p => d.Worker.CancelAsync()).Cancel);
+                Assert.Equal("Broken.iam", Assert.Single(d.Get<List<FileVersionError>>("m_FileVersionErrors")).FileName);
             }
         }
 
@@ -103,7 +113,8 @@ namespace PurgeDataHealing.Tests
             }
 
             // 30 unreadable files: each retried version counts on its own, so all fail again.
-            vault = TestData.Header;
+            vault = TestData.Header + "file|300|300|$|A.iam|1|A.iam|2024-01-10 10:00:00|300|2|false\n> CADDOC\n> ref|/W/Gone.ipt|1|||native\n" +
+                "file|301|300|$|A.iam|2|A.iam|2024-02-01 10:00:00|301|2|false\n> CADDOC\n> ref|/W/Gone.ipt|1|||native\n";
             for (int i = 0; i < 30; i++)
                 vault += TestData.File(100 + i, "$/Designs", "P" + i + ".ipt") + "> garbage\n";
             using (Driver d = new Driver(vault))
@@ -114,6 +125,30 @@ namespace PurgeDataHealing.Tests
                 d.Work(false);
                 Assert.Equal(Enumerable.Range(0, 30).Select(i => "P" + i + ".ipt"),
                     d.Get<List<FileVersionError>>("m_FileVersionErrors").Select(f => f.FileName));
+
+                // The vault stops answering during a retry: 25 failures in a row stop it with every
+                // version still listed, and Resume then reads every kept version again.
+                d.Set("m_serviceManager", new WebServiceManager(new AnonymousCredentials("localhost")));
+                d.Work(false);
+                Assert.Equal(30, d.Get<List<FileVersionError>>("m_FileVersionErrors").Count);
+                Driver.AnswerBoxes(() => d.Call("backgroundWorker1_RunWorkerCompleted", d.Worker, new RunWorkerCompletedEventArgs(null, null, false)));
+                d.Start();
+                d.Work(false);
+                Assert.Equal(Enumerable.Repeat("/W/Gone.ipt", 4), Missing(d));
+            }
+        }
+
+        [Fact]
+        public void AnErrorInTheBackgroundWorkEndsTheScanWithItsMessage()
+        {
+            using (Driver d = new Driver(TestData.Header))
+            {
+                d.Start();
+                d.Work(true);
+                Driver.AnswerBoxes(() => d.Call("backgroundWorker1_RunWorkerCompleted", d.Worker,
+                    new RunWorkerCompletedEventArgs(null, new IOException("The disk is full."), false)));
+                Assert.True(d.Get<Button>("btnStart").Enabled);
+                Assert.Contains("The disk is full.", d.Log());
             }
         }
 

@@ -3,6 +3,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Xml;
 using System.Xml.Linq;
 using Autodesk.Connectivity.WebServices;
 using Autodesk.Connectivity.WebServicesTools;
@@ -60,6 +61,16 @@ namespace PurgeDataHealing.Tests
                 d.Start();
                 d.Work(true);
                 Assert.Equal(1, Assert.Single(d.Get<List<ReferenceRecord>>("m_ReferenceRecords")).ParentFileVersion.VerNum);
+
+                // The project file too: a longer local copy leaves no stale library behind.
+                string root = Driver.TempDir();
+                string project = Path.Combine(root, "Designs", "Designs.ipj");
+                Directory.CreateDirectory(Path.GetDirectoryName(project));
+                System.IO.File.WriteAllText(project, "CADPROJECT\nlibrary|Stale|/old|$/Stale\n");
+                WebServiceManager manager = new WebServiceManager(new UserPasswordCredentials("localhost", "vault", "administrator", "", true));
+                string previous;
+                FileUtil.DownloadAndFixupInventorProjectFile(manager.DocumentService, root, "$/Designs/Designs.ipj", out previous);
+                Assert.DoesNotContain("Stale", System.IO.File.ReadAllText(project));
             }
         }
 
@@ -85,14 +96,15 @@ namespace PurgeDataHealing.Tests
         public void MissingReferencesAreThoseNeitherIdNorUniqueNameFinds()
         {
             string root = Driver.TempDir();
-            // P1 and the foreign P5 are found by reference id whatever the vault calls them, P2 by
-            // its unique name; P3 is not in the vault, and P4 is two references to one name.
+            // P1 and the foreign P5 are found by reference id whatever the vault calls them, P2 and
+            // P6 by their unique names in any case; P3 is not in the vault, and P4 is two
+            // references to one name.
             FileAssocArray vault = new FileAssocArray
             {
-                FileAssocs = new[] { Assoc("Renamed.ipt", "1"), Assoc("P2.ipt", ""), Assoc("P4.ipt", null), Assoc("Other.ipt", "Foreign:7") },
+                FileAssocs = new[] { Assoc("Renamed.ipt", "1"), Assoc("P2.ipt", ""), Assoc("P4.ipt", null), Assoc("Other.ipt", "Foreign:7"), Assoc("p6.IPT", "") },
             };
             CheckReferenceExtHandler handler = OpenHandler(root, "CADDOC\nref|/W/P1.ipt|1|||native\nref|/W/P2.ipt|2|||native\n" +
-                "ref|/W/P3.ipt|3|||native\nref|/W/A/P4.ipt|4|||native\nref|/W/B/P4.ipt|5|||native\nref|/W/P5.ipt|7|||foreign\n");
+                "ref|/W/P3.ipt|3|||native\nref|/W/A/P4.ipt|4|||native\nref|/W/B/P4.ipt|5|||native\nref|/W/P5.ipt|7|||foreign\nref|/W/P6.ipt|6|||native\n");
             IList missing = handler.FindMissingReferences(vault, null);
             Assert.Equal(new[] { "/W/A/P4.ipt", "/W/B/P4.ipt", "/W/P3.ipt" },
                 missing.Cast<ReferenceFileCacheEntry>().Select(e => e.FullFileName).OrderBy(n => n));
@@ -111,16 +123,31 @@ namespace PurgeDataHealing.Tests
                 "file|32|30|$/Designs/Old|Gear.ipt|3|Part2.ipt|2024-01-20 10:00:00|33|4|false\n" +
                 "file|33|30|$/Designs/Old|Gear.ipt|4|Gear.ipt|2024-01-08 10:00:00|33|4|false\n" +
                 "file|50|50|$/Other|Part2.ipt|1|Part2.ipt|2024-01-07 10:00:00|50|1|false\n" +
-                "file|60|60|$/Other|Late.ipt|1|Part2.ipt|2024-01-11 10:00:00|60|1|false\n");
+                "file|60|60|$/Other|Late.ipt|1|Part2.ipt|2024-01-11 10:00:00|60|1|false\n" +
+                "file|70|70|$/Other|Upper.ipt|1|PART2.IPT|2024-01-06 10:00:00|70|1|false\n");
             WebServiceManager manager = new WebServiceManager(new UserPasswordCredentials("localhost", "vault", "administrator", "", true));
             FileUtil.UpdateContext(manager.PropertyService, manager.DocumentService);
             CheckReferenceExtHandler handler = OpenHandler(dir, "CADDOC\n");
             IList missing = new ArrayList { new ReferenceFileCacheEntry("/W/Part2.ipt", true, "2", 2, null, null, "/w/part2.ipt", null) };
 
             List<ReferenceMatch> matches = handler.MatchReferences(missing, manager)["/W/Part2.ipt"];
-            Assert.Equal(new[] { "$/Designs/Old/Gear.ipt 2", "$/Other/Part2.ipt 1" },
+            Assert.Equal(new[] { "$/Designs/Old/Gear.ipt 2", "$/Other/Part2.ipt 1", "$/Other/Upper.ipt 1" },
                 matches.Select(m => m.FilePath.Path + " " + m.FilePath.File.VerNum).OrderBy(s => s));
             Assert.All(matches, m => Assert.Equal("2", m.RedirectionId));
+        }
+
+        [Fact]
+        public void ALibraryHoldsOnlyThePathsInItsVaultFolder()
+        {
+            string project = Path.Combine(Driver.TempDir(), "Libraries.ipj");
+            System.IO.File.WriteAllText(project, "CADPROJECT\nlibrary|Content|/cc|$/Libraries/Content\nlibrary|Local|/local|\n");
+            using (Apprentice apprentice = new Apprentice())
+            {
+                apprentice.ProjectFile = project;
+                Assert.True(apprentice.IsLibrary("$/Libraries/Content/Bolt.ipt"));
+                Assert.False(apprentice.IsLibrary("$/Libraries/Content2/Bolt.ipt"));
+                Assert.False(apprentice.IsLibrary("$/Designs/Part1.ipt"));
+            }
         }
 
         [Fact]
@@ -137,13 +164,22 @@ namespace PurgeDataHealing.Tests
             writer.Open(sheet);
             writer.WriteOneMissingReference("$", 0, 1, folder, parent, "/W/None.ipt", new List<ReferenceMatch>(), "localhost", "vault", null);
             writer.WriteOneMissingReference("$", 0, 2, folder, parent, "/W/One.ipt", new List<ReferenceMatch> { match("$/A/One.ipt", false) }, "localhost", "vault", null);
+            // A property whose name an element cannot hold as it is still makes a column.
+            writer.PropDefs = new Dictionary<long, PropDef> { { 3, new PropDef { Id = 3, DispName = "Mass (kg)" } } };
+            PropInst[] mass = { new PropInst { PropDefId = 3, Val = "3.5" } };
+            ReferenceMatch heavy = match("$/A/Heavy.ipt", false);
+            heavy.properties = mass;
+            writer.WriteOneMissingReference("$", 0, 4, folder, parent, "/W/Heavy.ipt", new List<ReferenceMatch> { heavy }, "localhost", "vault", mass);
+            writer.WriteOneMissingReference("$", 0, 5, folder, parent, "/W/Light.ipt", new List<ReferenceMatch>(), "localhost", "vault", mass);
+            writer.PropDefs = null;
             writer.WriteOneMissingReference("$", 0, 3, folder, parent, "/W/Two.ipt",
                 new List<ReferenceMatch> { match("$/A/Two.ipt", false), match("$/B/Two.ipt", true) }, "localhost", "vault", null);
             writer.Close();
 
             XElement[] rows = XDocument.Load(sheet).Root.Elements("Ref").Skip(1).ToArray();
-            Assert.Equal(new[] { "None.ipt ??? ", "One.ipt $/A/One.ipt TRUE", "Two.ipt $/A/Two.ipt ", "Two.ipt $/B/Two.ipt Suggested" },
+            Assert.Equal(new[] { "None.ipt ??? ", "One.ipt $/A/One.ipt TRUE", "Heavy.ipt $/A/Heavy.ipt TRUE", "Light.ipt ??? ", "Two.ipt $/A/Two.ipt ", "Two.ipt $/B/Two.ipt Suggested" },
                 rows.Select(r => string.Join(" ", Cells(r, "Ref_In_File", "Matching_Ref_In_Vault", "Accept"))));
+            Assert.Equal(new[] { "3.5", "" }, rows.Skip(2).Take(2).Select(r => (string)r.Element(XmlConvert.EncodeLocalName("Mass_(kg)"))));
         }
 
         [Fact]

@@ -127,6 +127,8 @@ namespace PurgeDataHealing.Tests
             Assert.NotNull(manager);
             Assert.Equal(LoginManager.LoginResult.InvalidServer, login.Login("nohost.invalid", "vault", "administrator", "", out manager));
             Assert.Equal(LoginManager.LoginResult.InvalidServer, login.Login("localhost:3", "vault", "administrator", "", out manager));
+            Assert.Equal(LoginManager.LoginResult.InvalidServer, login.Login("localhost:abc", "vault", "administrator", "", out manager));
+            Assert.Equal(LoginManager.LoginResult.InvalidServer, login.Login("http://[localhost", "vault", "administrator", "", out manager));
             Assert.Equal(LoginManager.LoginResult.InvalidVault, login.Login("localhost", "other", "administrator", "", out manager));
             Assert.Equal(LoginManager.LoginResult.InvalidCredential, login.Login("localhost", "vault", "administrator", "wrong", out manager));
             Assert.Null(manager);
