@@ -139,7 +139,7 @@ namespace PurgeDataHealing.Tests
 
         private void SetWorker(BackgroundWorker worker)
         {
-            typeof(MainWindow).GetField("backgroundWorker1", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(Window, worker);
+            Set("backgroundWorker1", worker);
         }
 
         public XElement[] Rows()
