@@ -179,7 +179,7 @@ namespace PurgeDataHealing
             this.btnClose.DialogResult = System.Windows.Forms.DialogResult.Cancel;
             this.btnClose.Name = "btnClose";
             this.btnClose.UseVisualStyleBackColor = true;
-            this.btnClose.Click += new System.EventHandler(this.btnCancel_Click);
+            this.btnClose.Click += new System.EventHandler(this.btnClose_Click);
             // 
             // backgroundWorker1
             // 

@@ -388,7 +388,7 @@ namespace PurgeDataHealing
             }
         }
 
-        private void btnCancel_Click(object sender, EventArgs e)
+        private void btnClose_Click(object sender, EventArgs e)
         {
             this.Close();
         }
@@ -400,9 +400,9 @@ namespace PurgeDataHealing
             m_scanInProgress = true;
             // true starts a new scan. false either resumes after a stop (when m_bScanStopped is
             // set) or retries the failed file versions.
-            bool mode = (bool)e.Argument;
+            bool newScan = (bool)e.Argument;
 
-            if (mode)							    //start a new scan
+            if (newScan)							    //start a new scan
             {
             #region start a new scan mode
                 //login
@@ -502,10 +502,10 @@ namespace PurgeDataHealing
 
                         //get user definded property map
                         mapIdToPropDef = FileUtil.GetUDPDefinitionMapping(mgr.PropertyService, m_UserConfiguration.UDPs);
-                        ProgressUserState ProgressUserState = new ProgressUserState();
-                        ProgressUserState.Type = ProgressUserState.ProgressUserStateType.Begining;
-                        ProgressUserState.StatusData = "Gathering files...";
-                        bw.ReportProgress(0, ProgressUserState);
+                        ProgressUserState pus = new ProgressUserState();
+                        pus.Type = ProgressUserState.ProgressUserStateType.Begining;
+                        pus.StatusData = "Gathering files...";
+                        bw.ReportProgress(0, pus);
                         //gather all the files we encounter in the sub tree
                         m_logWriter.Log(string.Format(AppResources.GatheringDirStruct, m_path));
                         // The whole tree is gathered before any file is processed. This fills the
@@ -515,8 +515,8 @@ namespace PurgeDataHealing
                         //gather all files under the start folder
                         mapFolderToParentFolder[m_startFolder] = m_startFolder;
 
-                        ProgressUserState.StatusData = "Processing files...";
-                        bw.ReportProgress(0, ProgressUserState);
+                        pus.StatusData = AppResources.ProcessingFiles;
+                        bw.ReportProgress(0, pus);
                         m_logWriter.Log(string.Format(AppResources.ProcessingFilesDownload, m_UserConfiguration.DownloadDirectory));
                     }
                     catch (Exception ex)
@@ -561,10 +561,10 @@ namespace PurgeDataHealing
                     {
                         m_serviceManager = mgr;
 
-                        ProgressUserState ProgressUserState = new ProgressUserState();
-                        ProgressUserState.Type = ProgressUserState.ProgressUserStateType.Begining;
-                        ProgressUserState.StatusData = AppResources.ProcessingFiles;
-                        bw.ReportProgress(0, ProgressUserState);
+                        ProgressUserState pus = new ProgressUserState();
+                        pus.Type = ProgressUserState.ProgressUserStateType.Begining;
+                        pus.StatusData = AppResources.ProcessingFiles;
+                        bw.ReportProgress(0, pus);
                         m_logWriter.Log(string.Format(AppResources.ProcessingFilesDownload, m_UserConfiguration.DownloadDirectory));
                     }
                     catch (Exception ex)
@@ -607,7 +607,7 @@ namespace PurgeDataHealing
                     pus.StatusData = AppResources.ProcessingFiles;
                     backgroundWorker1.ReportProgress(0, pus);
 
-                    List<FileVersionError> temp = new List<FileVersionError>();
+                    List<FileVersionError> failedAgain = new List<FileVersionError>();
                     while (m_FileVersionErrors.Count > 0)
                     {
                         FileVersionError fve = m_FileVersionErrors[0];
@@ -618,10 +618,10 @@ namespace PurgeDataHealing
                         }
                         string strMessage;
                         m_logWriter.Log(string.Format(AppResources.ProcessingXofY,fve.ParentFolder.FullName,fve.FileVersion.Name));
-                        pus = ProcessOneFile(fve.FileVersion, fve.ParentFolder, m_serviceManager.DocumentService, tempReferencesList, temp);
+                        pus = ProcessOneFile(fve.FileVersion, fve.ParentFolder, m_serviceManager.DocumentService, tempReferencesList, failedAgain);
 
                         // The limit of 25 must match the checks in TraverseFilesInFolder and
-                        // RunWorkerCompleted. The entry that just failed again is in temp already.
+                        // RunWorkerCompleted. The entry that just failed again is in failedAgain already.
                         if (m_consecutiveErrors >= 25)
                         {
                             m_FileVersionErrors.RemoveAt(0);
@@ -641,11 +641,11 @@ namespace PurgeDataHealing
                         m_logWriter.Log(strMessage);
                     }
 
-                    // Versions that failed again during this pass were collected in temp and,
+                    // Versions that failed again during this pass were collected in failedAgain and,
                     // ahead of any not retried after a stop, become the new error list, so the
                     // retry can be offered repeatedly until the list is empty.
-                    temp.AddRange(m_FileVersionErrors);
-                    m_FileVersionErrors = temp;
+                    failedAgain.AddRange(m_FileVersionErrors);
+                    m_FileVersionErrors = failedAgain;
 
                     //move the error handled records over the new ReferenceRecord list
                     foreach (ReferenceRecord rr in tempReferencesList)
@@ -716,8 +716,7 @@ namespace PurgeDataHealing
                 IEnumerable<ICheckReferenceExtHandler> handlers = null;
                 try
                 {
-                    // The command name is matched in lower case.
-                    handlers = m_ExtHandlerManager.GetCommandHandler("CheckReferences".ToLower(), file.Name, String.Empty).Cast<ICheckReferenceExtHandler>();
+                    handlers = m_ExtHandlerManager.GetCommandHandler(DefaultExtHandler.CHECK_REFERENCES_EXT_HANDLER, file.Name, String.Empty).Cast<ICheckReferenceExtHandler>();
                 }
                 catch (Exception ex)
                 {
@@ -728,16 +727,16 @@ namespace PurgeDataHealing
                 if (handlers != null)
                 {
                     //use to filter the lists of handlers
-                    List<Autodesk.Connectivity.WebServices.File> arrTooking = null;
+                    List<Autodesk.Connectivity.WebServices.File> inventorDependencies = null;
                     // This is true for every .dwg file. Whether Inventor made it is decided later
                     // by the handlers.
-                    bool bDwgIsInventorDwg = ((".dwg" == Path.GetExtension(file.Name.ToLower())) ? true : false);
+                    bool bIsDwg = ".dwg" == Path.GetExtension(file.Name.ToLower());
                     bool bFirstFile = true;
 
-                    Autodesk.Connectivity.WebServices.File[] arrTousers = null;
-                    Autodesk.Connectivity.WebServices.FileAssocArray[] arrUsedbys = null;
+                    Autodesk.Connectivity.WebServices.File[] fileVersions = null;
+                    Autodesk.Connectivity.WebServices.FileAssocArray[] dependencyArrays = null;
 
-                    Autodesk.Connectivity.WebServices.File latestFile = new Autodesk.Connectivity.WebServices.File();
+                    Autodesk.Connectivity.WebServices.File fileVersion = new Autodesk.Connectivity.WebServices.File();
                     string vaultDir = null;
 
                     foreach (ICheckReferenceExtHandler fileExt in handlers)
@@ -757,33 +756,33 @@ namespace PurgeDataHealing
                             {
                                 if (!m_bProcessingErrorFiles)
                                 {
-                                    arrTousers = FileUtil.GetFilterdFileVersions(docService, m_serviceManager.ItemService, m_serviceManager.InformationService, file, m_ProcessAllVersions);
+                                    fileVersions = FileUtil.GetFilterdFileVersions(docService, m_serviceManager.ItemService, m_serviceManager.InformationService, file, m_ProcessAllVersions);
                                 }
                                 else
                                 {
                                     // In retry mode only the version that failed is processed, not
                                     // the whole filtered version list.
-                                    arrTousers = new Autodesk.Connectivity.WebServices.File[1];
-                                    arrTousers[0] = file;
+                                    fileVersions = new Autodesk.Connectivity.WebServices.File[1];
+                                    fileVersions[0] = file;
                                 }
-                                long[] fileIds = new long[arrTousers.Length];
-                                for (int i = 0; i < arrTousers.Length; ++i)
+                                long[] fileIds = new long[fileVersions.Length];
+                                for (int i = 0; i < fileVersions.Length; ++i)
                                 {
-                                    fileIds[i] = arrTousers[i].Id;
+                                    fileIds[i] = fileVersions[i].Id;
                                 }
                                 //get all the reference infor for these files
-                                arrUsedbys = docService.GetFileAssociationsByIds(fileIds, Autodesk.Connectivity.WebServices.FileAssociationTypeEnum.None, false,
+                                dependencyArrays = docService.GetFileAssociationsByIds(fileIds, Autodesk.Connectivity.WebServices.FileAssociationTypeEnum.None, false,
                                     Autodesk.Connectivity.WebServices.FileAssociationTypeEnum.All, false, false, false);
 
                                 bFirstFile = false;
                             }
 
                             string latestVersionFullName = string.Empty;
-                            for (int i = 0; i < arrTousers.Length; ++i)
+                            for (int i = 0; i < fileVersions.Length; ++i)
                             {
-                                // latestFile keeps the last version visited, and that version is
+                                // fileVersion keeps the last version visited, and that version is
                                 // the one cleaned up after the loop.
-                                latestFile = arrTousers[i];
+                                fileVersion = fileVersions[i];
 
                                 try
                                 {
@@ -791,30 +790,30 @@ namespace PurgeDataHealing
                                     // DateTime.MinValue is skipped, so an unset date is never
                                     // downloaded. For example, CkInDate equal to DateTime.MinValue
                                     // gives a zero span and the version is passed over.
-                                    TimeSpan timeFromCheckin = latestFile.CkInDate - DateTime.MinValue;
+                                    TimeSpan timeFromCheckin = fileVersion.CkInDate - DateTime.MinValue;
                                     TimeSpan timeForComparison = new TimeSpan(24, 0, 0);
                                     if (timeFromCheckin < timeForComparison)
                                         continue;
-                                    string strEmssage = string.Format(AppResources.ProcessingVersionXinY, latestFile.VerNum, latestFile.VerName, vaultDir);
-                                    m_logWriter.Log(strEmssage);
-                                    FileUtil.DownloadFileInParts(latestFile, docService, vaultDir);
+                                    string strMessage = string.Format(AppResources.ProcessingVersionXinY, fileVersion.VerNum, fileVersion.VerName, vaultDir);
+                                    m_logWriter.Log(strMessage);
+                                    FileUtil.DownloadFileInParts(fileVersion, docService, vaultDir);
 
                                     latestVersionFullName = Path.Combine(vaultDir, file.Name);
                                     // For a .dwg not made by Inventor, the Inventor handler
                                     // returns from the whole method. Later versions and later
                                     // handlers for this file are not tried.
-                                    if (bDwgIsInventorDwg && !fileExt.IsInventorDWG(latestVersionFullName) &&
+                                    if (bIsDwg && !fileExt.IsInventorDWG(latestVersionFullName) &&
                                         String.Compare(fileExt.GetHandlerType(), "INVENTOR", true) == 0)
                                     {
                                         return pus;
                                     }
                                     //for each download
-                                    Autodesk.Connectivity.WebServices.FileAssocArray usedby = arrUsedbys[i];
-                                    fileExt.Preprocess(latestFile, docService);
-                                    System.Collections.IList unfoundFile = fileExt.FindMissingReferences(usedby, docService);
+                                    Autodesk.Connectivity.WebServices.FileAssocArray dependencyArray = dependencyArrays[i];
+                                    fileExt.Preprocess(fileVersion, docService);
+                                    System.Collections.IList unfoundFile = fileExt.FindMissingReferences(dependencyArray, docService);
 
-                                    strEmssage = string.Format(AppResources.MissingRef, unfoundFile.Count);
-                                    m_logWriter.Log(strEmssage);
+                                    strMessage = string.Format(AppResources.MissingRef, unfoundFile.Count);
+                                    m_logWriter.Log(strMessage);
 
                                     if (unfoundFile.Count > 0)
                                     {
@@ -823,20 +822,20 @@ namespace PurgeDataHealing
 
                                         foreach (KeyValuePair<string, List<ReferenceMatch>> item in map)
                                         {
-                                            strEmssage = string.Format(AppResources.ReferenceMatch, j, item.Key, item.Value.Count);
-                                            m_logWriter.Log(strEmssage);
+                                            strMessage = string.Format(AppResources.ReferenceMatch, j, item.Key, item.Value.Count);
+                                            m_logWriter.Log(strMessage);
                                             // All references of one version share m_parentId, and
                                             // j numbers them from 1. m_parentId moves on only
                                             // after a version that had missing references. For
                                             // example, versions with 2 and then 1 missing
                                             // references give records (0,1), (0,2) and then (1,1).
-                                            ReferenceRecord rr = new ReferenceRecord(m_parentId, j++, latestFile, parentFolder, item.Key, item.Value);
+                                            ReferenceRecord rr = new ReferenceRecord(m_parentId, j++, fileVersion, parentFolder, item.Key, item.Value);
                                             // User-defined properties are read only when a
                                             // property map was built at the start of the scan.
                                             if (mapIdToPropDef != null)
                                             {
                                                 Autodesk.Connectivity.WebServices.PropInst[] props =
-                                                    FileUtil.GetUDPs(m_serviceManager.PropertyService, latestFile, mapIdToPropDef.Keys.ToArray());
+                                                    FileUtil.GetUDPs(m_serviceManager.PropertyService, fileVersion, mapIdToPropDef.Keys.ToArray());
                                                 rr.properties = props;
 
                                                 foreach (ReferenceMatch match in item.Value)
@@ -855,7 +854,7 @@ namespace PurgeDataHealing
                                 }
                                 catch (Exception ex)
                                 {
-                                    m_logWriter.Log(string.Format(AppResources.ErrorInExtensionHandler, latestFile.Name));
+                                    m_logWriter.Log(string.Format(AppResources.ErrorInExtensionHandler, fileVersion.Name));
 
                                     if (!string.IsNullOrEmpty(ex.Message))
                                     {
@@ -867,11 +866,11 @@ namespace PurgeDataHealing
                                     FileVersionError fve = new FileVersionError();
                                     fve.FilePath = parentFolder.FullName;
                                     fve.FileName = file.Name;
-                                    fve.Version = latestFile.VerNum;
-                                    fve.FileVersion = latestFile;
+                                    fve.Version = fileVersion.VerNum;
+                                    fve.FileVersion = fileVersion;
                                     fve.ParentFolder = parentFolder;
                                     // The failing version goes to the list passed in:
-                                    // m_FileVersionErrors during a scan, or the retry pass's temp
+                                    // m_FileVersionErrors during a scan, or the retry pass's failedAgain
                                     // list during a retry.
                                     fileVersionErrors.Add(fve);
 
@@ -884,7 +883,7 @@ namespace PurgeDataHealing
                             //if the CAD file can be read by the inventor handler we can stop processing this file at this point.
 
                             //if the latest version of the dwg is not made by inventor it may be a child of an assembly
-                            if (bDwgIsInventorDwg && String.Compare(fileExt.GetHandlerType(), "AUTOCAD", true) == 0)
+                            if (bIsDwg && String.Compare(fileExt.GetHandlerType(), "AUTOCAD", true) == 0)
                             {
                                 ///this code path is the inventor designed autoCAD dwg path.
 
@@ -907,9 +906,9 @@ namespace PurgeDataHealing
                                     // A .dwg that no Inventor handler claims is traced back to the
                                     // .iam files in its associations. Those are processed here,
                                     // and their records are filed under this file's folder.
-                                    arrTooking = GetInventorDependencies(arrUsedbys);
+                                    inventorDependencies = GetInventorDependencies(dependencyArrays);
 
-                                    foreach (Autodesk.Connectivity.WebServices.File fl in arrTooking)
+                                    foreach (Autodesk.Connectivity.WebServices.File fl in inventorDependencies)
                                     {
                                         // m_ProcessedFiles prevents processing an assembly already
                                         // handled in this scan, found by its master id. Files are
@@ -920,7 +919,7 @@ namespace PurgeDataHealing
                                 }
                             }
                             //clean up the downloaded version after use
-                            FileUtil.CleanFileVersion(latestFile, docService, vaultDir);
+                            FileUtil.CleanFileVersion(fileVersion, docService, vaultDir);
                             //reset the count of consecutive errors.
                             m_consecutiveErrors = 0;
                         }
@@ -988,7 +987,7 @@ namespace PurgeDataHealing
             if (recursive)
             {
                 Autodesk.Connectivity.WebServices.Folder[] subFolders = null;
-                mapFolderToSubFolders.TryGetValue((Autodesk.Connectivity.WebServices.Folder)parentFolder, out subFolders);
+                mapFolderToSubFolders.TryGetValue(parentFolder, out subFolders);
                 if (subFolders != null)
                 {
                     foreach (Autodesk.Connectivity.WebServices.Folder folder in subFolders)
@@ -1014,19 +1013,19 @@ namespace PurgeDataHealing
             //handle the files
             m_currentFolder = parentFolder;
             Autodesk.Connectivity.WebServices.File[] files = null;
-            mapFolderToFiles.TryGetValue((Autodesk.Connectivity.WebServices.Folder)parentFolder, out files);
+            mapFolderToFiles.TryGetValue(parentFolder, out files);
 
             //Get the latest version of the file from the vault
             if (files != null)
             {
                 int i = 0;
-                ProgressUserState ProgressUserState = new ProgressUserState();
-                ProgressUserState.Type = ProgressUserState.ProgressUserStateType.Processing;
-                ProgressUserState.ParentFolder = parentFolder;
+                ProgressUserState pus = new ProgressUserState();
+                pus.Type = ProgressUserState.ProgressUserStateType.Processing;
+                pus.ParentFolder = parentFolder;
                 // Progress 0 marks the start of a folder, and ProgressChanged resets the bar to
                 // that folder's file count. Later calls pass the 1-based file index, not a
                 // percentage, which never exceeds that count.
-                backgroundWorker1.ReportProgress(i, ProgressUserState);
+                backgroundWorker1.ReportProgress(i, pus);
 
                 List<ReferenceRecord> referenceListForFolder = new List<ReferenceRecord>();
                 foreach (Autodesk.Connectivity.WebServices.File file in files)
@@ -1037,14 +1036,14 @@ namespace PurgeDataHealing
 
                     m_logWriter.Log(string.Format(AppResources.ProcessingXofY,parentFolder.FullName,file.Name));
 
-                    ProgressUserState = ProcessOneFile(file, parentFolder, serviceManager.DocumentService,  referenceListForFolder,m_FileVersionErrors);
+                    pus = ProcessOneFile(file, parentFolder, serviceManager.DocumentService,  referenceListForFolder,m_FileVersionErrors);
                     
                     if (m_consecutiveErrors >= 25)
                         return;
 
-                    backgroundWorker1.ReportProgress(++i, ProgressUserState);
+                    backgroundWorker1.ReportProgress(++i, pus);
 
-                    if (ProgressUserState.Type != ProgressUserState.ProgressUserStateType.NotProcessed)
+                    if (pus.Type != ProgressUserState.ProgressUserStateType.NotProcessed)
                         strMessage = string.Format(AppResources.FileProcessed, parentFolder.FullName + "/" + file.Name);
                     else
                         strMessage = string.Format(AppResources.NoNeedToProcess, parentFolder.FullName + "/" + file.Name);
@@ -1062,7 +1061,7 @@ namespace PurgeDataHealing
             //Before we finish mark the folder as processed after processing the files.
             {
                 //remove all the old records with the matching server-vault-folder
-                List<string> temp = new List<string>();
+                List<string> oldRecords = new List<string>();
                 // Each ScannedFolders entry is "server|vault|folder|time" and must split into at
                 // least three fields. Older entries for the same server, vault and folder are
                 // removed first, so each folder keeps one entry.
@@ -1071,11 +1070,11 @@ namespace PurgeDataHealing
                     string[] ary = strRecord.Split(new char[] { '|' });
                     if (ary[0] == m_server && ary[1] == m_vault && ary[2] == parentFolder.FullName)
                     {
-                        temp.Add(strRecord);
+                        oldRecords.Add(strRecord);
                     }
                 }
 
-                foreach (string strRecord in temp)
+                foreach (string strRecord in oldRecords)
                 {
                     m_UserConfiguration.ScannedFolders.Remove(strRecord);
                 }
@@ -1093,17 +1092,17 @@ namespace PurgeDataHealing
         /// </summary>
         private void backgroundWorker1_ProgressChanged(object sender, ProgressChangedEventArgs e)
         {
-            ProgressUserState ProgressUserState = e.UserState as ProgressUserState;
-            if (ProgressUserState == null)
+            ProgressUserState pus = e.UserState as ProgressUserState;
+            if (pus == null)
                 return;
 
-            if (ProgressUserState.Type == ProgressUserState.ProgressUserStateType.Begining)
+            if (pus.Type == ProgressUserState.ProgressUserStateType.Begining)
             {
-                string status = ProgressUserState.StatusData as string;
+                string status = pus.StatusData as string;
                 this.lblStatus.Text = status;
             }
-            else if (ProgressUserState.Type == ProgressUserState.ProgressUserStateType.Processing ||
-                    ProgressUserState.Type == ProgressUserState.ProgressUserStateType.NotProcessed)
+            else if (pus.Type == ProgressUserState.ProgressUserStateType.Processing ||
+                    pus.Type == ProgressUserState.ProgressUserStateType.NotProcessed)
             {
                 // A zero value resets the bar. Any positive value is the number of items done.
                 if (e.ProgressPercentage == 0)
@@ -1112,7 +1111,7 @@ namespace PurgeDataHealing
                     this.progressBar1.Value = 0;
                     if (!m_bProcessingErrorFiles)
                     {
-                        Autodesk.Connectivity.WebServices.Folder parentFolder = ProgressUserState.ParentFolder;
+                        Autodesk.Connectivity.WebServices.Folder parentFolder = pus.ParentFolder;
                         if (parentFolder != null)
                         {
                             Autodesk.Connectivity.WebServices.File[] files = null;
@@ -1132,11 +1131,11 @@ namespace PurgeDataHealing
                     // The value must stay within Maximum, or ProgressBar throws.
                     this.progressBar1.Value = e.ProgressPercentage;
 
-                    Autodesk.Connectivity.WebServices.Folder parentFolder = ProgressUserState.ParentFolder;
-                    Autodesk.Connectivity.WebServices.File file = ProgressUserState.CurrentFile;
+                    Autodesk.Connectivity.WebServices.Folder parentFolder = pus.ParentFolder;
+                    Autodesk.Connectivity.WebServices.File file = pus.CurrentFile;
                     string info = string.Format(AppResources.FileProcessed, parentFolder.FullName + "/" + file.Name);
 
-                    if (ProgressUserState.Type == ProgressUserState.ProgressUserStateType.Processing)
+                    if (pus.Type == ProgressUserState.ProgressUserStateType.Processing)
                         this.lstActivity.Items.Add(info);
 
                 }
