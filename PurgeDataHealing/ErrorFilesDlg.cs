@@ -24,7 +24,7 @@ namespace PurgeDataHealing
             InitializeComponent();
         }
 
-		private void ErrorDlg_Load(object sender, EventArgs e)
+		private void ErrorFilesDlg_Load(object sender, EventArgs e)
 		{
             m_minimumExpandedSize = MinimumSize;
             m_lastExpandedSize = MaximumSize;
@@ -51,7 +51,7 @@ namespace PurgeDataHealing
 			buttonExpand.Tag = true;
 		}
 
-		private void button1_Click(object sender, EventArgs e)
+		private void buttonExpand_Click(object sender, EventArgs e)
 		{
 			if ((bool)buttonExpand.Tag == true) // we're currently contracted
 			{
@@ -198,7 +198,7 @@ namespace PurgeDataHealing
 			resources.ApplyResources(this.buttonExpand, "buttonExpand");
 			this.buttonExpand.Name = "buttonExpand";
 			this.buttonExpand.UseVisualStyleBackColor = true;
-			this.buttonExpand.Click += new System.EventHandler(this.button1_Click);
+			this.buttonExpand.Click += new System.EventHandler(this.buttonExpand_Click);
 			// 
 			// NoButton
 			// 
@@ -239,7 +239,7 @@ namespace PurgeDataHealing
 			this.MinimizeBox = false;
 			this.Name = "ErrorFilesDlg";
 			this.ShowInTaskbar = false;
-			this.Load += new System.EventHandler(this.ErrorDlg_Load);
+			this.Load += new System.EventHandler(this.ErrorFilesDlg_Load);
             this.ResizeEnd += new System.EventHandler(this.OnResizeEnd);
 			this.ResumeLayout(false);
 			this.PerformLayout();

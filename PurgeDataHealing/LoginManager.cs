@@ -45,18 +45,18 @@ namespace PurgeDataHealing
             // Success and also for NotAdministrator.
             serviceManager = null;
 
-            ServerAvalibility serverCompatability = testServerConnectivityAndCompatability(serverName);
-            if (!(serverCompatability == ServerAvalibility.Available))
+            ServerAvailability serverAvailability = testServerConnectivityAndCompatibility(serverName);
+            if (!(serverAvailability == ServerAvailability.Available))
             {
                 // Any unexpected availability value is reported as InvalidServer.
-                switch (serverCompatability)
+                switch (serverAvailability)
                 {
-                    case ServerAvalibility.Incompatible:
+                    case ServerAvailability.Incompatible:
 
                         return LoginResult.IncompatibleServer;
-                    case ServerAvalibility.NotAvailable:
+                    case ServerAvailability.NotAvailable:
                         return LoginResult.InvalidServer;
-                    case ServerAvalibility.NoServicePack:
+                    case ServerAvailability.NoServicePack:
                         return LoginResult.InCompatibleServicePack;
                     default:
                         return LoginResult.InvalidServer;
@@ -114,10 +114,10 @@ namespace PurgeDataHealing
                 AdminService adminService = serviceManager.AdminService;
                 long userId = serviceManager.SecurityService.SecurityHeader.UserId;
                 Permission permissions = adminService.GetPermissionsByUserId(userId);
-                // isAdmin starts true and is cleared when a role named Administrator is found,
+                // isNotAdmin starts true and is cleared when a role named Administrator is found,
                 // compared case-insensitively. The negated return is therefore true only when such
                 // a role exists. Any service failure counts as not administrator.
-                bool isAdmin = true;
+                bool isNotAdmin = true;
                 // Get the user roles
                 Role[] roles = adminService.GetRolesByUserId(userId);
                 foreach (Role role in roles)
@@ -125,12 +125,12 @@ namespace PurgeDataHealing
                     // Check whether the user is Administrator.
                     if (String.Compare(role.Name, "Administrator", true) == 0)
                     {
-                        isAdmin = false;
+                        isNotAdmin = false;
                     }
                 }
 
                 // If the user is not Administrator, the login will fail.
-                return !isAdmin;
+                return !isNotAdmin;
             }
             catch (Exception)
             {
@@ -142,12 +142,12 @@ namespace PurgeDataHealing
         /// Test the connectivity and compatibility of server.
         /// </summary>
         /// <param name="serverName">server name</param>
-        private ServerAvalibility testServerConnectivityAndCompatability(string serverName)
+        private ServerAvailability testServerConnectivityAndCompatibility(string serverName)
         {
             // first attempt to quickly see if the server exists:
             if (!doesServerExist(serverName))
             {
-                return ServerAvalibility.NotAvailable;
+                return ServerAvailability.NotAvailable;
             }
 
             // Test if the server is compatible with the client (proper version):
@@ -164,7 +164,7 @@ namespace PurgeDataHealing
                     }
                     catch (Exception)
                     {
-                        return ServerAvalibility.NotAvailable;
+                        return ServerAvailability.NotAvailable;
                     }
                                     
                     try
@@ -210,27 +210,27 @@ namespace PurgeDataHealing
                             // The product check comes first, so a server failing both checks
                             // reports Incompatible. With no products returned, both flags stay
                             // false.
-                            return ServerAvalibility.Incompatible;
+                            return ServerAvailability.Incompatible;
                         }
                         // info about ADMS found but SP not in accepted range on server side
                         if (!serviceIsCompatible)
                         {
-                            return ServerAvalibility.NoServicePack;
+                            return ServerAvailability.NoServicePack;
                         }
                     }
                     catch (Exception)
                     {
-                        return ServerAvalibility.NotAvailable;
+                        return ServerAvailability.NotAvailable;
                     }
                 }
             }
             catch (Exception)
             {
                 // No anonymous session could be opened, so the server was not checked.
-                return ServerAvalibility.NotAvailable;
+                return ServerAvailability.NotAvailable;
             }
 
-            return ServerAvalibility.Available;
+            return ServerAvailability.Available;
         }
 
         /// <summary>
@@ -356,10 +356,10 @@ namespace PurgeDataHealing
         {
             // Only the product names "Vault" and "VaultPro" set a flag; other names are ignored.
             // The product list is fetched again on every call.
-            Product[] Products = infoSvc.GetSystemProducts();
+            Product[] products = infoSvc.GetSystemProducts();
             ServerProducts serverProducts = new ServerProducts();
 
-            foreach (Product p in Products)
+            foreach (Product p in products)
             {
                 switch (p.ProductName)
                 {
@@ -377,7 +377,7 @@ namespace PurgeDataHealing
             return serverProducts;
         }
 
-        private enum ServerAvalibility
+        private enum ServerAvailability
         {
             Available = 0,
             NotAvailable = 1,

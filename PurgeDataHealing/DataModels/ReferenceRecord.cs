@@ -33,11 +33,11 @@ namespace PurgeDataHealing.DataModels
         /// </summary>
         public override bool Equals(object obj)
         {
-            ReferenceRecord afile = obj as ReferenceRecord;
-            if (afile == null)
+            ReferenceRecord other = obj as ReferenceRecord;
+            if (other == null)
                 return (false);
-            return (ParentFileVersion.Equals(afile.ParentFileVersion) && ChildFileName == afile.ChildFileName
-                && ParentFolder.Equals(afile.ParentFolder));
+            return (ParentFileVersion.Equals(other.ParentFileVersion) && ChildFileName == other.ChildFileName
+                && ParentFolder.Equals(other.ParentFolder));
         }
 
         public override int GetHashCode()

@@ -73,7 +73,7 @@ namespace PurgeDataHealing.Tests
                     dialog.Show();
                     ListBox list = Driver.Field<ListBox>(dialog, "listErrorFiles");
                     Assert.False(list.Visible);
-                    Driver.Invoke(dialog, "button1_Click", null, EventArgs.Empty);
+                    Driver.Invoke(dialog, "buttonExpand_Click", null, EventArgs.Empty);
                     Assert.True(list.Visible);
                     Assert.Equal("$/Designs/Broken.iam (version 1)", Assert.Single(list.Items.Cast<string>()));
                 }
