@@ -376,7 +376,7 @@ namespace PurgeDataHealing
 				{
 					Property prop = (Property)propertySet.get_ItemByPropId(5);
 					if (prop == null) return false;
-					prop.Value = (object)newPartNumber;
+					prop.Value = newPartNumber;
 					m_openDoc.PropertySets.FlushToFile();
 					wasUpdated = true;
 					break;
@@ -394,7 +394,7 @@ namespace PurgeDataHealing
 				{
 					Property prop = (Property)propertySet.get_ItemByPropId(4);
 					if (prop == null) return false;
-					prop.Value = (object)newDate;
+					prop.Value = newDate;
 					m_openDoc.PropertySets.FlushToFile();
 					wasUpdated = true;
 					break;
@@ -679,7 +679,7 @@ namespace PurgeDataHealing
 
 			if (m_rfCache != null)
 			{
-				IDictionaryEnumerator refFileEnumerator = (IDictionaryEnumerator)m_rfCache.GetEnumerator();
+				IDictionaryEnumerator refFileEnumerator = m_rfCache.GetEnumerator();
 				while (refFileEnumerator.MoveNext())
 				{
 					ReferenceFileCacheEntry rfcEntry = refFileEnumerator.Value as ReferenceFileCacheEntry;
@@ -746,7 +746,7 @@ namespace PurgeDataHealing
 			// A source path is rewritten to sit under this root only when the parent of
 			// localRootDir does not already start with this root's parent.
 			string fakeLocalRootDir = @"c:\temp";
-			IDictionaryEnumerator rfcEnumerator = (IDictionaryEnumerator)redirectionData.GetEnumerator();
+			IDictionaryEnumerator rfcEnumerator = redirectionData.GetEnumerator();
 			while (rfcEnumerator.MoveNext())
 			{
 				ReferenceFileCacheEntry rfcEntry = rfcEnumerator.Value as ReferenceFileCacheEntry;
@@ -1126,7 +1126,7 @@ namespace PurgeDataHealing
 			Dictionary<string, ReferenceFileCacheEntry> rfcEntries =
 				new Dictionary<string, ReferenceFileCacheEntry>(m_rfCache.Count);
 
-			IDictionaryEnumerator iter = (IDictionaryEnumerator)m_rfCache.GetEnumerator();
+			IDictionaryEnumerator iter = m_rfCache.GetEnumerator();
 			while (iter.MoveNext())
 			{
 				ReferenceFileCacheEntry rfcEntry = iter.Value as ReferenceFileCacheEntry;
@@ -1164,7 +1164,7 @@ namespace PurgeDataHealing
 			bool skipUnreferenced = true;
 			Doc._GetReferenceInfo(out dbId, out lastSavedLoc, out redirectionIndicesObj, out lastSavedLocationsObj, out currentLocationsObj, skipUnreferenced);
 
-			Boolean docNeedsMigrating;
+			Boolean isDatabaseRedirection;
 			string originalFileName;
 			string resolvedFileName;
 			string libraryName;
@@ -1182,14 +1182,14 @@ namespace PurgeDataHealing
 				if (InventorVersion <= 10)
 				{
 					ReferencedFileDescriptor refFd = refAssemObj as ReferencedFileDescriptor;
-					docNeedsMigrating = refFd.DocumentType != DocumentTypeEnum.kForeignModelDocumentObject;
+					isDatabaseRedirection = refFd.DocumentType != DocumentTypeEnum.kForeignModelDocumentObject;
 					originalFileName = refFd.FullFileName;
 				}
 				else
 				{
 					FileDescriptor refFd = refAssemObj as FileDescriptor;
-					// Every descriptor that is not a foreign file is flagged as needing migration.
-					docNeedsMigrating = refFd.ReferencedFileType != ReferencedFileTypeEnum.kForeignFileType;
+					// Every descriptor that is not a foreign file is a database redirection.
+					isDatabaseRedirection = refFd.ReferencedFileType != ReferencedFileTypeEnum.kForeignFileType;
 					originalFileName = refFd.FullFileName;
 					resolvedFileName = refFd.ResolvedFullFileName;
 					if (InventorVersion >= 12)
@@ -1256,7 +1256,7 @@ namespace PurgeDataHealing
 				// last location leave only the later one in the cache; SetCacheReferencedFileName
 				// looks entries up by that same lower-cased key.
 				m_rfCache[lastLocation.ToLower()] = new
-					ReferenceFileCacheEntry(originalFileName, docNeedsMigrating, index, intIndex, libraryName,
+					ReferenceFileCacheEntry(originalFileName, isDatabaseRedirection, index, intIndex, libraryName,
 					libraryPath, lastLocation.ToLower(), resolvedFileName);
 			}
 		}

@@ -251,14 +251,13 @@ namespace PurgeDataHealing
                 string physicalPath = GetPhysicalPath("c:\\temp", serverVaultPath);
                 string fileName = Path.GetFileName(physicalPath);
 
-                FilePathArray[] projFilePathArrays = docService.GetLatestFilePathsByNames(new string[] { fileName });
-                foreach (FilePath fp in projFilePathArrays[0].FilePaths)
+                FilePathArray[] filePathArrays = docService.GetLatestFilePathsByNames(new string[] { fileName });
+                foreach (FilePath fp in filePathArrays[0].FilePaths)
                 {
                     // Unlike the project file lookup, this comparison is case-sensitive.
                     if (fp != null && fp.Path == serverVaultPath)
                     {
-                        var fileRevision = fp.File;
-                        return fileRevision;
+                        return fp.File;
                     }
                 }
 
@@ -280,14 +279,13 @@ namespace PurgeDataHealing
                 string physicalPath = GetPhysicalPath("c:\\temp", serverVaultPath);
                 string fileName = Path.GetFileName(physicalPath);
 
-                FilePathArray[] projFilePathArrays = docService.GetLatestFilePathsByNames(new string[] { fileName });
-                foreach (FilePath fp in projFilePathArrays[0].FilePaths)
+                FilePathArray[] filePathArrays = docService.GetLatestFilePathsByNames(new string[] { fileName });
+                foreach (FilePath fp in filePathArrays[0].FilePaths)
                 {
                     if (fp != null && fp.Path == serverVaultPath)
                     {
                         // Returns every version sharing the master id, not just the latest.
-                        var fileRevisions = docService.GetFilesByMasterId(fp.File.MasterId);
-                        return fileRevisions;
+                        return docService.GetFilesByMasterId(fp.File.MasterId);
                     }
                 }
 
@@ -326,8 +324,7 @@ namespace PurgeDataHealing
                 var q1 = from n in propInsts where n.EntityId == file.Id && n.PropDefId == propDef.Id select n;
                 // First throws when no instance matches, and the catch turns that into a null
                 // return.
-                var udpInst = q1.First();
-                return udpInst;
+                return q1.First();
             }
             catch (Exception)
             {
@@ -339,9 +336,9 @@ namespace PurgeDataHealing
 
         public static PropInst[] GetUDPs(WebServiceManager serviceManager, File file, List<string> propDispNames)
         {
-            PropDef[] propDef = serviceManager.PropertyService.GetPropertyDefinitionsByEntityClassId("FILE");
+            PropDef[] propDefs = serviceManager.PropertyService.GetPropertyDefinitionsByEntityClassId("FILE");
 
-            var v = from n in propDef
+            var v = from n in propDefs
                     where propDispNames.Contains(n.DispName)
                     select n;
             // Returns null, not an empty array, when none of the names match.
@@ -475,15 +472,14 @@ namespace PurgeDataHealing
             PropertyService propService,
             string propName)
         {
-            PropDef[] propDef = propService.GetPropertyDefinitionsByEntityClassId("FILE");
-            var v = from n in propDef
+            PropDef[] propDefs = propService.GetPropertyDefinitionsByEntityClassId("FILE");
+            var v = from n in propDefs
                     where n.SysName == propName
                     select n;
             if (v.Count() == 0)
                 return null;
 
-            PropDef def = v.First();
-            return def;
+            return v.First();
         }
 
         public static List<File> FindFilesByPropertyValue(
@@ -590,9 +586,9 @@ namespace PurgeDataHealing
             DocumentService docService)
         {
             //Get historical name property id
-            string propDispName = "ClientFileName(Ver)";
+            string propSysName = "ClientFileName(Ver)";
             // Looked up by system name, so the value must match SysName.
-            PropDef propDef = FileUtil.GetPropertyDefinition(propService, propDispName);
+            PropDef propDef = FileUtil.GetPropertyDefinition(propService, propSysName);
             historicalNamePropertyId = propDef.Id;
 
             //get id of the root folder
@@ -608,12 +604,11 @@ namespace PurgeDataHealing
             DocumentService docService,
             string historicalName)
         {            
-            var fileList = FindFileFoldersByPropertyValue(
+            return FindFileFoldersByPropertyValue(
                                     docService,
                                     new long[] { rootId },
                                     historicalName,
                                     historicalNamePropertyId);
-            return fileList;
         }
 
         public static List<FilePath[]> GetFilePathsByHistoricalNames(
@@ -624,15 +619,15 @@ namespace PurgeDataHealing
             List<FilePath[]> filePaths = new List<FilePath[]>();
             foreach (var item in historicalNames)
             {
-                var files = FindFileFoldersByHistoricalName(propService, docService, item);
-                FilePath[] filePath = new FilePath[files.Count];
-                for (int i = 0; i < files.Count;i++ )
+                var fileFolders = FindFileFoldersByHistoricalName(propService, docService, item);
+                FilePath[] filePath = new FilePath[fileFolders.Count];
+                for (int i = 0; i < fileFolders.Count;i++ )
                 {
-                    FileFolder folder = files[i];
+                    FileFolder fileFolder = fileFolders[i];
                     FilePath fp = new FilePath();
-                    fp.File = folder.File;
+                    fp.File = fileFolder.File;
                     // Trimming '/' avoids a double slash when the folder is the root "$/".
-                    fp.Path = string.Format("{0}/{1}", folder.Folder.FullName.TrimEnd(new char[] { '/' }), folder.File.Name);
+                    fp.Path = string.Format("{0}/{1}", fileFolder.Folder.FullName.TrimEnd(new char[] { '/' }), fileFolder.File.Name);
                     filePath[i] = fp;
                 }
                 // One array per input name, in input order; an empty array means no match.
