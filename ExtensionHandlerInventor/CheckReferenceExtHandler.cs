@@ -272,8 +272,7 @@ namespace ExtensionHandlerInventor
             for (int i = 0; i < missingReferences.Count; i++)
             {
                 ReferenceFileCacheEntry refCacheEntry = missingReferences[i] as ReferenceFileCacheEntry;
-                String physicalFileUnderVault = Path.GetFileName(refCacheEntry.FullFileName);
-                missingFileNames[i] = physicalFileUnderVault;
+                missingFileNames[i] = Path.GetFileName(refCacheEntry.FullFileName);
                 missingReferenceArray[i] = refCacheEntry;
             }
 
@@ -282,8 +281,8 @@ namespace ExtensionHandlerInventor
             List<FilePath[]> possibleFileVersions = FileUtil.GetFilePathsByHistoricalNames(svcManager.PropertyService, docSvc, missingFileNames);
 
             List<long> fileMasterIdList = new List<long>();
-            Dictionary<long, string> masterIdToFolderPathDictionary = new Dictionary<long, string>();
-            List<long>[] missingRefIdArray = new List<long>[missingReferencesCount];
+            Dictionary<long, string> masterIdToFilePathDictionary = new Dictionary<long, string>();
+            List<long>[] missingRefMasterIds = new List<long>[missingReferencesCount];
             // the ref id might not be unique
             Dictionary<long, List<Autodesk.Connectivity.WebServices.File>> masterIdFileDictionary = new Dictionary<long, List<Autodesk.Connectivity.WebServices.File>>();
 
@@ -291,7 +290,7 @@ namespace ExtensionHandlerInventor
             // Dedupe different versions
             for (int i = 0; i < missingReferencesCount; i++)
             {
-                missingRefIdArray[i] = new List<long>();
+                missingRefMasterIds[i] = new List<long>();
                 FilePath[] filePaths = possibleFileVersions[i];
                 if (filePaths != null)
                 {
@@ -307,14 +306,14 @@ namespace ExtensionHandlerInventor
 
                         // A master id goes once into the list of each missing reference whose
                         // history returned it, so references with the same name share it.
-                        if (!masterIdToFolderPathDictionary.ContainsKey(fileMasterId))
+                        if (!masterIdToFilePathDictionary.ContainsKey(fileMasterId))
                         {
                             fileMasterIdList.Add(fileMasterId);
 
-                            masterIdToFolderPathDictionary[fileMasterId] = filePaths[j].Path;
+                            masterIdToFilePathDictionary[fileMasterId] = filePaths[j].Path;
                         }
-                        if (!missingRefIdArray[i].Contains(fileMasterId))
-                            missingRefIdArray[i].Add(fileMasterId);
+                        if (!missingRefMasterIds[i].Contains(fileMasterId))
+                            missingRefMasterIds[i].Add(fileMasterId);
                     }
                 }
             }
@@ -348,7 +347,7 @@ namespace ExtensionHandlerInventor
                         defaultfilePath = uri.AbsolutePath;
                     }
                 }
-                List<long> masterIds = missingRefIdArray[index];
+                List<long> masterIds = missingRefMasterIds[index];
                 foreach (long masterId in masterIds)
                 {
                     // The 1900 floor lets any real check-in date win the first comparison, which
@@ -356,33 +355,33 @@ namespace ExtensionHandlerInventor
                     // candidates at 08:00, 09:30 and 11:00, the 09:30 version is kept because it
                     // is the latest one strictly before the parent.
                     DateTime matchTime = new DateTime(1900,1,1);
-                    List<Autodesk.Connectivity.WebServices.File> cadidateVersions = masterIdFileDictionary[masterId];
-                    if (cadidateVersions != null)
+                    List<Autodesk.Connectivity.WebServices.File> candidateVersions = masterIdFileDictionary[masterId];
+                    if (candidateVersions != null)
                     {
                         string formatString = "yyyy-MM-dd HH:mm:ss";
                         // find the latest file version that is equal or less than current file version
                         string dbgStr = String.Empty;
                         dbgStr +=
                             String.Format("TP_{0}", m_fileVersion.CkInDate.ToString(formatString));
-                        for (int i = 0; i < cadidateVersions.Count; i++)
+                        for (int i = 0; i < candidateVersions.Count; i++)
                         {
-                            Autodesk.Connectivity.WebServices.File cadidateVersion = cadidateVersions[i];
+                            Autodesk.Connectivity.WebServices.File candidateVersion = candidateVersions[i];
                             // some inventor files can refer LocalLib files that has share part flag. We don't care.
-                            if (String.Compare(cadidateVersion.VerName, missingFileNames[index], true) != 0)
+                            if (String.Compare(candidateVersion.VerName, missingFileNames[index], true) != 0)
                             {
                                 continue;
                             }
 
-                            dbgStr += String.Format("|TC{0}_{1}", cadidateVersion.VerNum, cadidateVersion.CkInDate.ToString(formatString));
+                            dbgStr += String.Format("|TC{0}_{1}", candidateVersion.VerNum, candidateVersion.CkInDate.ToString(formatString));
                             // only when we find a file that checked in before then.
-                            if (cadidateVersion.CkInDate < m_fileVersion.CkInDate
-                                && cadidateVersion.CkInDate > matchTime)
+                            if (candidateVersion.CkInDate < m_fileVersion.CkInDate
+                                && candidateVersion.CkInDate > matchTime)
                             {
                                 FilePath filePath = new FilePath();
-                                filePath.Path = masterIdToFolderPathDictionary[masterId];
-                                filePath.File = cadidateVersion;
+                                filePath.Path = masterIdToFilePathDictionary[masterId];
+                                filePath.File = candidateVersion;
                                 masterIdMatchedFileVersion[masterId] = filePath;
-                                matchTime = cadidateVersion.CkInDate;
+                                matchTime = candidateVersion.CkInDate;
                             }
                         }
                         // No match is recorded when no candidate version was checked in before the

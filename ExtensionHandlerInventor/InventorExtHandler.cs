@@ -14,7 +14,7 @@ namespace ExtensionHandlerInventor
         {
             switch (command)
             {
-                case "checkreferences":
+                case DefaultExtHandler.CHECK_REFERENCES_EXT_HANDLER:
                     return new CheckReferenceExtHandler();
                 default:
                     return null;
@@ -26,8 +26,8 @@ namespace ExtensionHandlerInventor
         /// </summary>
         public object GetDefaultCommandHandler(string command)
         {
-            IExtHandler extHander = new DefaultExtHandler();
-            return extHander.GetDefaultCommandHandler(command);
+            IExtHandler extHandler = new DefaultExtHandler();
+            return extHandler.GetDefaultCommandHandler(command);
         }
         #endregion
     }
